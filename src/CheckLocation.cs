@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class CheckLocation : MonoBehaviour
+{
+    void Start()
+    {
+        if (transform.parent.parent.parent.GetComponent<songPanel>())
+        {
+            gameObject.SetActive(false);
+        }
+    }
+
+
+}

@@ -1,0 +1,8 @@
+using SimpleFileBrowser;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ConfirmButton : MonoBehaviour
+{
+    public int plId;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using TMPro;
+
+/// <summary>
+/// Declares no members; it only marks a scene object as a component.
+/// </summary>
+public class PlayTime : MonoBehaviour
+{
+   
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares no members; it only marks a scene object as a component.
+/// </summary>
+public class StopButton : MonoBehaviour
+{
+    
+}
