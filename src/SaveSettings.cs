@@ -61,6 +61,7 @@ public class SaveSettings : MonoBehaviour
         {
             PlayerPrefs.SetString("MainFolder", mainFolder.text.ToString());
             homeMenu.mainDir = mainFolder.text.ToString();
+            if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.OSXPlayer) homeMenu.playListLocation = homeMenu.mainDir;
           
             StartCoroutine(SetPlaylist());
         }
