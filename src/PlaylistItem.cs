@@ -79,7 +79,7 @@ public class PlaylistItem : MonoBehaviour
                 // Stores the id to delete on the shared confirm button; RemoveList reads it back,
                 // which is why each row can be asked.
                 FindObjectOfType<ConfirmButton>().plId = plID;
-                FindObjectOfType<UnityEngine.UI.Extensions.SetListMaker>().RidAll();
+                FindObjectOfType<UnityEngine.UI.Extensions.SetListMaker>(true).RidAll();
                 FindObjectOfType<UnityEngine.UI.Extensions.SetListMaker>(true).toManyFolders.SetActive(false);
                 FindObjectOfType<UnityEngine.UI.Extensions.SetListMaker>(true).DisableThis();
                 break;
@@ -197,6 +197,8 @@ public class PlaylistItem : MonoBehaviour
     /// </summary>
     public void RemoveList()
     {
+        // A row that the list rebuilt is destroyed, but its listener stays on the shared button.
+        if (this == null) return;
         int ConfId = FindObjectOfType<ConfirmButton>(true).plId;
         string fileName = homeMenu.playListLocation;
 
@@ -230,9 +232,6 @@ public class PlaylistItem : MonoBehaviour
             writer.Close();
         }
         StartCoroutine(FindObjectOfType<Playlist>().RedoList());
-        // Cleared after the rewrite; rows handling the click later still hold ConfId read before
-        // this.
-        FindObjectOfType<ConfirmButton>(true).plId = 0;
         delpan.gameObject.SetActive(false);
         putString = "";
         if (ConfId == plID)
