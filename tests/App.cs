@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -13,6 +15,9 @@ sealed class App
     public readonly string Main = Directory.CreateTempSubdirectory("main").FullName;
     public readonly StringWriter Out = new StringWriter(), Log = new StringWriter();
     public Host Host;
+    readonly int? active;
+    string mainFolder;
+    readonly List<string> lists = new List<string>();
 
     /// <summary>active: the account level already in PlayerPrefs.json, as a registered install has it.</summary>
     public App(int? active = null, string platform = "WindowsPlayer", int displays = 1, int sdk = 30)
@@ -21,14 +26,63 @@ sealed class App
         Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
         Environment.SetEnvironmentVariable("UNITY_DISPLAYS", displays.ToString());
         Environment.SetEnvironmentVariable("ANDROID_SDK_INT", sdk.ToString());
-        if (active != null)
-            File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), "{\"ints\":{\"Active\":" + active + "},\"floats\":{},\"strings\":{}}");
+        this.active = active;
+    }
+
+    public string Tracks => Path.Combine(Main, "Tracks Go In Here");
+    public string Lists => Path.Combine(Main, "DO NOT REMOVE - Playlists");
+    public string PlaylistsFile => File.ReadAllText(Path.Combine(Lists, "playlists.txt"));
+
+    /// <summary>Sets up the main folder, as a saved Setup page leaves it, with these track folders.</summary>
+    public App WithMain(params string[] tracks)
+    {
+        mainFolder = Main;
+        Directory.CreateDirectory(Lists);
+        Directory.CreateDirectory(Tracks);
+        foreach (var t in tracks) Directory.CreateDirectory(Path.Combine(Tracks, t));
+        return List();
+    }
+
+    /// <summary>Adds a playlist as the app writes it, with the given id, name, time and songs.</summary>
+    public App List(int id = 0, string name = null, string time = "0", params string[] songs)
+    {
+        if (name != null)
+        {
+            lists.Add("{\"playlist\":\"" + name + "\",\"plID\":" + id + ",\"time\":\"" + time + "\"}");
+            File.WriteAllText(Path.Combine(Lists, "playlist-" + id + ".txt"), "[" + string.Join(",", songs.Select(x => "{\"Song\":\"" + x + "\"}")) + "]");
+        }
+        File.WriteAllText(Path.Combine(Lists, "playlists.txt"), "[" + string.Join(",\r", lists) + "]");
+        return this;
+    }
+
+    void WritePrefs()
+    {
+        if (active != null && !File.Exists(Path.Combine(Data, "PlayerPrefs.json")))
+            File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), "{\"ints\":{\"Active\":" + active + "},\"floats\":{},\"strings\":{"
+                + (mainFolder == null ? "" : "\"MainFolder\":\"" + mainFolder + "\"") + "}}");
     }
 
     public App Start()
     {
+        WritePrefs();
         Host = new Host(Scene.Build, Out, Log);
         return this;
+    }
+
+    /// <summary>Runs the built program itself on the commands and gives all that it and its children printed.</summary>
+    public string RunProgram(params string[] commands)
+    {
+        WritePrefs();
+        var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+        { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        using var program = Process.Start(start);
+        program.StandardInput.Write(string.Join("\n", commands) + "\n");
+        program.StandardInput.Close();
+        var log = program.StandardError.ReadToEndAsync();
+        var output = program.StandardOutput.ReadToEnd();
+        program.WaitForExit();
+        Log.Write(log.Result);
+        return output;
     }
 
     /// <summary>Runs the commands, then gives the screen.</summary>
