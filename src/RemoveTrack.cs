@@ -15,10 +15,12 @@ public class RemoveTrack : MonoBehaviour
 
     }
     /// <summary>
-    /// Moves this row under the FullSongList object, taking it out of its current list.
+    /// Moves this row under the SetListMaker object, taking it out of its current list, and saves
+    /// the set list as a drop does.
     /// </summary>
     public void SetParent()
     {
-        gameObject.transform.parent = FindObjectOfType<FullSongList>().transform;
+        gameObject.transform.parent = FindObjectOfType<UnityEngine.UI.Extensions.SetListMaker>().transform;
+        StartCoroutine(FindObjectOfType<UnityEngine.UI.Extensions.SetListMaker>().DoWrite());
     }
 }
