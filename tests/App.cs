@@ -27,10 +27,12 @@ sealed class App
         Environment.SetEnvironmentVariable("UNITY_DISPLAYS", displays.ToString());
         Environment.SetEnvironmentVariable("ANDROID_SDK_INT", sdk.ToString());
         this.active = active;
+        Tracks = Path.Combine(Main, "Tracks Go In Here");
+        Lists = Path.Combine(Main, "DO NOT REMOVE - Playlists");
     }
 
-    public string Tracks => Path.Combine(Main, "Tracks Go In Here");
-    public string Lists => Path.Combine(Main, "DO NOT REMOVE - Playlists");
+    /// <summary>Where the track folders and the playlist files are; on Android they may lie elsewhere.</summary>
+    public string Tracks, Lists;
     public string PlaylistsFile => File.ReadAllText(Path.Combine(Lists, "playlists.txt"));
 
     /// <summary>Sets up the main folder, as a saved Setup page leaves it, with these track folders.</summary>
@@ -53,6 +55,27 @@ sealed class App
         }
         File.WriteAllText(Path.Combine(Lists, "playlists.txt"), "[" + string.Join(",\r", lists) + "]");
         return this;
+    }
+
+    /// <summary>Adds a track folder with a WAV of so many seconds, the test MP3, lyrics, as asked.</summary>
+    public App Track(string name, double wav = 0, bool mp3 = false, string lyrics = null)
+    {
+        var dir = Path.Combine(Tracks, name);
+        Directory.CreateDirectory(dir);
+        if (wav > 0) Wav(Path.Combine(dir, name + ".wav"), wav);
+        if (mp3) File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "tone.mp3"), Path.Combine(dir, name + ".mp3"));
+        if (lyrics != null) File.WriteAllText(Path.Combine(dir, "lyrics.txt"), lyrics);
+        return this;
+    }
+
+    /// <summary>A 16-bit mono WAV file of a 440 Hz tone.</summary>
+    static void Wav(string path, double seconds, int rate = 8000)
+    {
+        var n = (int)(seconds * rate);
+        using var w = new BinaryWriter(File.Create(path));
+        w.Write("RIFF"u8); w.Write(36 + 2 * n); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
+        w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(2 * n);
+        for (var i = 0; i < n; i++) w.Write((short)(8000 * Math.Sin(2 * Math.PI * 440 * i / rate)));
     }
 
     void WritePrefs()
