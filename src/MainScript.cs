@@ -232,10 +232,12 @@ public class MainScript : MonoBehaviour
 
     public void PlayNextSong()
     {
+        // Taken before the loop: a click sets currentSongID, and the buttons after it must not match.
+        var nextSong = currentSongID + 1;
         foreach (var i in FindObjectsOfType<SongButton>())
         {
             // At the last track no button matches and nothing happens.
-            if (i.song == currentSongID + 1)
+            if (i.song == nextSong)
             {
                 i.GetComponent<Button>().onClick.Invoke();
                 StopButton();
@@ -600,7 +602,7 @@ public class MainScript : MonoBehaviour
             // In FixedUpdate, Time.deltaTime is the fixed step, so this counts down in real
             // seconds.
             countInTxt -= (1*Time.deltaTime);
-            countIn.GetComponentInChildren<TextMeshProUGUI>().text = Mathf.CeilToInt(countInTxt).ToString();
+            countIn.GetComponentInChildren<TextMeshProUGUI>(true).text = Mathf.CeilToInt(countInTxt).ToString();
         }
 
         if (audio.isPlaying)
