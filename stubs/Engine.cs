@@ -76,7 +76,7 @@ namespace UnityEngine
             foreach (var g in objects.ToArray())
                 if (g.activeInHierarchy) g.GetComponent<AudioSource>()?.Advance(Step);
             foreach (var b in Live())
-                if (!b.started && b && b.enabled && b.gameObject.activeInHierarchy) { b.started = true; Send(b, "Start"); }
+                if (!b.started) { b.started = true; Send(b, "Start"); }
             foreach (var b in Live()) if (b.started) Send(b, "FixedUpdate");
             if (uiEvent != null) Safe(uiEvent);
             foreach (var b in Live()) if (b.started) Send(b, "Update");
@@ -128,7 +128,7 @@ namespace UnityEngine
         {
             if (!includeInactive && !root.activeInHierarchy) yield break;
             yield return root;
-            foreach (var child in root.transform.children.ToArray())
+            foreach (var child in root.transform.children)
                 foreach (var g in Walk(child.gameObject, includeInactive)) yield return g;
         }
 
@@ -172,7 +172,7 @@ namespace UnityEngine
         public static T FindObjectOfType<T>(bool includeInactive = false) => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>(bool includeInactive = false) =>
-            Engine.objects.ToArray().Where(g => includeInactive || g.activeInHierarchy)
+            Engine.objects.Where(g => includeInactive || g.activeInHierarchy)
                 .SelectMany(g => g.components.OfType<T>()).ToArray();
     }
 
@@ -320,7 +320,6 @@ namespace UnityEngine
 
         internal bool Ready()
         {
-            if (!owner || !owner.gameObject.activeInHierarchy) { done = true; return false; }
             if (wait is WaitForEndOfFrame) return Engine.endOfFrame && Engine.frame >= resumeFrame;
             if (Engine.endOfFrame || Engine.frame < resumeFrame) return false;
             if (wait is WaitForSeconds) return Time.time >= resumeTime - 0.0001f;
