@@ -23,7 +23,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            objects.Clear(); pendingDestroy.Clear(); coroutines.Clear();
+            Unload();
             building = inFrame = endOfFrame = quit = reload = false;
             frame = 0; Time.time = 0;
             Input.Clear();
@@ -113,6 +113,14 @@ namespace UnityEngine
                 else if (o is Component c && c) { c.destroyed = true; c.gameObject.components.Remove(c); }
             }
             if (list.Length > 0) StopInactive();
+        }
+
+        /// <summary>Destroys every object of the scene at once, and what waited on them.</summary>
+        internal static void Unload()
+        {
+            foreach (var g in objects.ToArray()) if (g) Kill(g);
+            pendingDestroy.Clear();
+            coroutines.Clear();
         }
 
         static void Kill(GameObject g)

@@ -61,10 +61,7 @@ namespace UnityEngine
             Engine.Frame(uiEvent);
             if (!Engine.reload) return;
             Engine.reload = false;
-            foreach (var g in Engine.objects) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
-            Engine.objects.Clear();
-            Engine.coroutines.Clear();
-            Engine.pendingDestroy.Clear();
+            Engine.Unload();
             Load();
         }
 
