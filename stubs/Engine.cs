@@ -123,8 +123,11 @@ namespace UnityEngine
             coroutines.Clear();
         }
 
+        /// <summary>OnDestroy for each behaviour that woke, then the object and its children are gone.</summary>
         static void Kill(GameObject g)
         {
+            foreach (var c in g.components.ToArray())
+                if (c is MonoBehaviour b && b.awoken) Send(b, "OnDestroy");
             g.destroyed = true;
             foreach (var c in g.components) c.destroyed = true;
             objects.Remove(g);
@@ -220,6 +223,11 @@ namespace UnityEngine
         {
             foreach (var c in Engine.coroutines)
                 if (c.routine == routine) c.done = true;
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.done = true;
         }
     }
 
