@@ -16,4 +16,12 @@ public static class JsonHelper
     {
         return JsonUtility.FromJson<Wrapper<T>>("{\"array\":" + json + "}").array;
     }
+
+    /// <summary>
+    /// Escapes backslashes and double quotes, so the text can stand inside a JSON string.
+    /// </summary>
+    public static string escapeString(string text)
+    {
+        return text.Replace("\\", "\\\\").Replace("\"", "\\\"");
+    }
 }

@@ -118,7 +118,7 @@ public class Playlist : MonoBehaviour
                         {
                             foreach (string s in songs)
                             {
-                                var sbob = Path.GetFileNameWithoutExtension(s);
+                                var sbob = Path.GetFileName(s);
                                 if (string.Equals(sbob, sn.Song))
                                 {
                                     i++;

@@ -57,12 +57,30 @@ public class PlaylistItem : MonoBehaviour
         viewbutton.onClick.AddListener(() => ButtonAction("viewbutton"));
         playButton.onClick.AddListener(() => ButtonAction("playButton"));
         // Every row adds its own listeners to the shared close and confirm buttons, so one click
-        // runs them in every row.
-        closePanel.GetComponent<Button>().onClick.AddListener(() => ButtonAction("closePanel"));
+        // runs them in every row; OnDestroy takes them off again.
+        closePanel.GetComponent<Button>().onClick.AddListener(CloseDeletePanel);
         deleteButton.onClick.AddListener(() => ButtonAction("openDelPan"));
-        confirmDelete.GetComponent<Button>().onClick.AddListener(() => RemoveList());
+        confirmDelete.GetComponent<Button>().onClick.AddListener(RemoveList);
 
        
+    }
+
+    private void CloseDeletePanel()
+    {
+        ButtonAction("closePanel");
+    }
+
+    /// <summary>
+    /// A row that the list rebuilt takes its listeners off the shared buttons; one destroyed
+    /// before its Start has none.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (closePanel)
+        {
+            closePanel.GetComponent<Button>().onClick.RemoveListener(CloseDeletePanel);
+            confirmDelete.GetComponent<Button>().onClick.RemoveListener(RemoveList);
+        }
     }
 
     private void ButtonAction(string myaction)
@@ -123,7 +141,7 @@ public class PlaylistItem : MonoBehaviour
 
                     // Rewrites the whole file; the leading comma is stripped below, giving "[]"
                     // when there are no entries.
-                    putString += ",{\"playlist\":\"" + pls.playlist + "\",\"plID\":" + pls.plID + ",\"time\":\"" + pls.time + "\"}\r";
+                    putString += ",{\"playlist\":\"" + JsonHelper.escapeString(pls.playlist) + "\",\"plID\":" + pls.plID + ",\"time\":\"" + pls.time + "\"}\r";
 
                 }
                 if (putString.StartsWith(","))
@@ -197,8 +215,6 @@ public class PlaylistItem : MonoBehaviour
     /// </summary>
     public void RemoveList()
     {
-        // A row that the list rebuilt is destroyed, but its listener stays on the shared button.
-        if (this == null) return;
         int ConfId = FindObjectOfType<ConfirmButton>(true).plId;
         string fileName = homeMenu.playListLocation;
 
@@ -214,9 +230,9 @@ public class PlaylistItem : MonoBehaviour
         {
             if (pls.plID != ConfId)
             {
-                // The playlist names are written back unescaped, relying on the save path having
-                // stripped quote characters.
-                putString += ",{\"playlist\":\"" + pls.playlist + "\",\"plID\":" + pls.plID + ",\"time\":\"" + pls.time + "\"}\r";
+                // The playlist names are written back escaped, so a quote in a name keeps the file
+                // readable.
+                putString += ",{\"playlist\":\"" + JsonHelper.escapeString(pls.playlist) + "\",\"plID\":" + pls.plID + ",\"time\":\"" + pls.time + "\"}\r";
             }
 
         }

@@ -79,6 +79,18 @@ public class PlaylistTests
     }
 
     [Fact]
+    public void AQuotedNameStaysReadableThroughRenameDeleteAndTotalTime()
+    {
+        var app = new App(active: 2).WithMain().List(1, "Old").List(2, "Gone").List(3, "Say \\\"Hi\\\"").Start();
+        var screen = app.Run("click PlaylistsButton", "click Old/Edit", "type Old/Name New", "click New/Save", "click Gone/Delete",
+            "click ConfirmDelete", "click PlaylistItem(Clone)/View", "click TotalTime", "wait 0.1", "click CloseSetList");
+        Assert.Contains("Name [input \"Say \"Hi\"\", locked]", screen);
+        Assert.Contains("Name [input \"New\", locked]", screen);
+        Assert.Contains("{\"playlist\":\"Say \\\"Hi\\\"\",\"plID\":3,\"time\":\"00:00\"}", app.PlaylistsFile);
+        app.Clean();
+    }
+
+    [Fact]
     public void CloseDeleteOnlyClosesThePanel()
     {
         var app = new App(active: 2).WithMain().List(1, "A").Start();

@@ -38,6 +38,16 @@ public class SetListTests
     }
 
     [Fact]
+    public void DragKeepsTheSpeedSavedWithATrack()
+    {
+        var app = Rock(2);
+        File.WriteAllText(app.Lists + "/playlist-1.txt", "[{\"Song\":\"Song C\",\"Speed\":95.5},{\"Song\":\"Song A\"}]");
+        app.Run("click PlaylistsButton", "click Rock/View", "drag \"SetList/Song A\" SetList 0", "wait 0.1");
+        Assert.Equal("[{\"Song\":\"Song A\"}\r,{\"Song\":\"Song C\",\"Speed\":95.5}\r]", Songs(app));
+        app.Clean();
+    }
+
+    [Fact]
     public void FreeAccountRefusesASixthTrack()
     {
         var app = new App(1).WithMain("A", "B", "C", "D", "E", "F").List(1, "Rock", "0", "A", "B", "C", "D", "E").Start();
@@ -74,6 +84,17 @@ public class SetListTests
         Assert.DoesNotContain("SetListPanel", screen);
         Assert.Contains("Length \"\uF017 00:05\"", screen);
         app.Clean();
+    }
+
+    [Fact]
+    public void TotalTimeHandsThePanelBackWhenATrackCannotBeLoaded()
+    {
+        var app = new App(2).WithMain("Bad").Track("Song A", wav: 1).List(1, "Rock", "03:00", "Song A", "Bad").Start();
+        File.WriteAllText(app.Tracks + "/Bad/Bad.mp3", "not audio");
+        var screen = app.Run("click PlaylistsButton", "click Rock/View", "click TotalTime", "wait 0.5");
+        Assert.Contains("TotalTimeText \"Click to update total time \\n \uF017 03:00\"", screen);
+        Assert.False(UnityEngine.Object.FindObjectOfType<UnityEngine.UI.Extensions.SetListMaker>().stopClicks.activeSelf);
+        Assert.Contains("\"time\":\"03:00\"", app.PlaylistsFile);
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using UnityEngine.UI.Extensions;
 using TMPro;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 using UnityEngine.Networking;
 namespace UnityEngine.UI.Extensions
 {
@@ -71,9 +72,8 @@ namespace UnityEngine.UI.Extensions
                     {
                         if (s.Song == songInter.GetComponentInChildren<TextMeshProUGUI>().text)
                         {
-                            // Only the Song field is written, so a Speed value in the old file is
-                            // not carried into the new one.
-                            toAdd = ",{\"Song\":\"" + songInter.GetComponentInChildren<TextMeshProUGUI>().text + "\"}\r";
+                            // A Speed value in the old file is carried into the new one.
+                            toAdd = ",{\"Song\":\"" + songInter.GetComponentInChildren<TextMeshProUGUI>().text + "\"" + (s.Speed != 0 ? ",\"Speed\":" + s.Speed.ToString(CultureInfo.InvariantCulture) : "") + "}\r";
                         }
                     }
                     if (toAdd.Count() > 0)
@@ -126,9 +126,9 @@ namespace UnityEngine.UI.Extensions
 			{
 				foreach (string songName in songNames)
                 {
-                    // The match is exact and case-sensitive against the folder name with its last
-                    // extension removed, e.g. a folder "Song.v2" matches only "Song".
-                    if ( string.Equals(Path.GetFileNameWithoutExtension(songName),song.Song))
+                    // The match is exact and case-sensitive against the whole folder name, e.g. a
+                    // folder "Song.v2" matches only "Song.v2".
+                    if ( string.Equals(Path.GetFileName(songName),song.Song))
 					{
 						GameObject go = Instantiate(Resources.Load("SongButton")) as GameObject;
 						go.GetComponent<SongButton>().songName = song.Song;
@@ -149,21 +149,21 @@ namespace UnityEngine.UI.Extensions
                 bool fishy = false;
                 foreach (SetListMaker.Songs song in songList)
                 {
-                    if ( string.Equals(Path.GetFileNameWithoutExtension(songName),song.Song))
+                    if ( string.Equals(Path.GetFileName(songName),song.Song))
                     {
                         fishy = true;
                     }
                 }
                 if (!fishy)
                 {
-                    var checkName = Path.GetFileNameWithoutExtension(songName).ToLower();
+                    var checkName = Path.GetFileName(songName).ToLower();
                     // An empty search shows every remaining folder; otherwise the match is a
                     // case-insensitive substring, e.g. "ove" matches "Love Song".
                     if (mySearchBox.searchTextBox.text != ""){
                         if (checkName.Contains(mySearchBox.searchTextBox.text.ToLower())){
                             GameObject go = Instantiate(Resources.Load("SongButton")) as GameObject;
-                            go.GetComponent<SongButton>().songName = Path.GetFileNameWithoutExtension(songName);
-                            go.GetComponentInChildren<TextMeshProUGUI>().text = Path.GetFileNameWithoutExtension(songName);
+                            go.GetComponent<SongButton>().songName = Path.GetFileName(songName);
+                            go.GetComponentInChildren<TextMeshProUGUI>().text = Path.GetFileName(songName);
                             go.transform.parent = this.transform;
                             go.transform.localScale = new Vector3(1f, 1f, 1f);
                             go.GetComponent<SongButton>().enabled = false;
@@ -172,8 +172,8 @@ namespace UnityEngine.UI.Extensions
                     else
                     {
                         GameObject go = Instantiate(Resources.Load("SongButton")) as GameObject;
-                        go.GetComponent<SongButton>().songName = Path.GetFileNameWithoutExtension(songName);
-                        go.GetComponentInChildren<TextMeshProUGUI>().text = Path.GetFileNameWithoutExtension(songName);
+                        go.GetComponent<SongButton>().songName = Path.GetFileName(songName);
+                        go.GetComponentInChildren<TextMeshProUGUI>().text = Path.GetFileName(songName);
                         go.transform.parent = this.transform;
                         go.transform.localScale = new Vector3(1f, 1f, 1f);
                         go.GetComponent<SongButton>().enabled = false;
@@ -234,6 +234,7 @@ namespace UnityEngine.UI.Extensions
                                 if (uwr.isNetworkError || uwr.isHttpError)
                                 {
                                     Debug.LogError(uwr.error);
+                                    StopCalculating();
                                     yield break;
                                 }
 
@@ -253,6 +254,7 @@ namespace UnityEngine.UI.Extensions
                                 if (uwr.isNetworkError || uwr.isHttpError)
                                 {
                                     Debug.LogError(uwr.error);
+                                    StopCalculating();
                                     yield break;
                                 }
 
@@ -275,6 +277,7 @@ namespace UnityEngine.UI.Extensions
                                 if (uwr.isNetworkError || uwr.isHttpError)
                                 {
                                     Debug.LogError(uwr.error);
+                                    StopCalculating();
                                     yield break;
                                 }
 
@@ -294,6 +297,7 @@ namespace UnityEngine.UI.Extensions
                                 if (uwr.isNetworkError || uwr.isHttpError)
                                 {
                                     Debug.LogError(uwr.error);
+                                    StopCalculating();
                                     yield break;
                                 }
 
@@ -310,7 +314,7 @@ namespace UnityEngine.UI.Extensions
             // Minutes are not wrapped into hours, e.g. 3725.4 s gives 62 minutes and 5.4 s, shown
             // as "62:05".
             var minutes = Mathf.Floor(totalTime / 60).ToString("00");
-            var seconds = (totalTime % 60).ToString("00");
+            var seconds = Mathf.Floor(totalTime % 60).ToString("00");
             var forTimer = string.Format("{0}:{1}", minutes, seconds);
             var path2 = homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlists.txt";
             StreamReader reader = new StreamReader(path2);
@@ -326,11 +330,11 @@ namespace UnityEngine.UI.Extensions
             {
                 if (item.plID == plID)
                 {
-                    putString += ",{\"playlist\":\"" + item.playlist + "\",\"plID\":" + item.plID.ToString() + ",\"time\":\"" + forTimer + "\"}\r";
+                    putString += ",{\"playlist\":\"" + JsonHelper.escapeString(item.playlist) + "\",\"plID\":" + item.plID.ToString() + ",\"time\":\"" + forTimer + "\"}\r";
                 }
                 else
                 {
-                    putString += ",{\"playlist\":\"" + item.playlist + "\",\"plID\":" + item.plID.ToString() + ",\"time\":\"" + item.time + "\"}\r";
+                    putString += ",{\"playlist\":\"" + JsonHelper.escapeString(item.playlist) + "\",\"plID\":" + item.plID.ToString() + ",\"time\":\"" + item.time + "\"}\r";
                 }
             }
             if (putString.StartsWith(","))
@@ -345,6 +349,15 @@ namespace UnityEngine.UI.Extensions
             }
             putString = "";
             totalTimeText.text = "Total Time: " + string.Format("{0}:{1}", minutes, seconds);
+            timerButton.SetActive(true);
+            stopClicks.SetActive(false);
+        }
+        /// <summary>
+        /// Hands the panel back when a track's audio can't be loaded, with the stored time shown again.
+        /// </summary>
+        void StopCalculating()
+        {
+            totalTimeText.text = "Click to update total time \n " + currentTotalTime;
             timerButton.SetActive(true);
             stopClicks.SetActive(false);
         }
