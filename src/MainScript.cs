@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -191,7 +192,7 @@ public class MainScript : MonoBehaviour
             {
                 // The c guard lets the limit below stop further buttons by pushing c up to
                 // list.Length.
-                if (c < list.Length && string.Equals(Path.GetFileNameWithoutExtension(i), j.Song))
+                if (c < list.Length && string.Equals(Path.GetFileName(i), j.Song))
                 {
                     var newbie  = Instantiate(Resources.Load("SongButton")) as GameObject;
                     var bt      = newbie.GetComponent<SongButton>();
@@ -325,7 +326,8 @@ public class MainScript : MonoBehaviour
         {
             Debug.Log("the WAV path exists");
             UnityWebRequest uwr;
-            uwr = UnityWebRequestMultimedia.GetAudioClip("file:///" + wav[0], AudioType.WAV);
+            // As for the mp3: three slashes before a Windows drive letter, two before a slash.
+            uwr = UnityWebRequestMultimedia.GetAudioClip((Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor ? "file:///" : "file://") + wav[0], AudioType.WAV);
             using (uwr)
             {
                 yield return uwr.SendWebRequest();
@@ -405,7 +407,9 @@ public class MainScript : MonoBehaviour
             trackvolume.value = 1;
         }
 
-        StartCoroutine(SaveSpeed());
+        // One save chain at a time: the one that an earlier track started stops here.
+        if (saveRoutine != null) StopCoroutine(saveRoutine);
+        saveRoutine = StartCoroutine(SaveSpeed());
 
         // Rounded to two places; SaveSpeed and FixedUpdate parse this text back.
         scrollSpeed.text = Math.Round(ScrollSpeed * 10, 2).ToString();
@@ -494,6 +498,7 @@ public class MainScript : MonoBehaviour
 
         wasPlaying = false;
         sr.content.localPosition = new Vector2(sr.content.localPosition.x, 0);
+        srSecondScreen.content.localPosition = new Vector2(srSecondScreen.content.localPosition.x, 0);
         FindObjectOfType<PlayButton>().GetComponentInChildren<TextMeshProUGUI>().text = "\uf04b";
         FindObjectOfType<PlayButton>().GetComponentInChildren<TextMeshProUGUI>().color = Color.green;
     }
@@ -559,13 +564,13 @@ public class MainScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Every 2 seconds this writes the details file if a change set canSave, clears the flag and
-    /// schedules itself again.
+    /// Every 2 seconds this writes the details file if a change set canSave and the speed text is a
+    /// number, clears the flag and schedules itself again.
     /// </summary>
     IEnumerator SaveSpeed()
     {
         yield return new WaitForSeconds(2);
-        if (canSave)
+        if (canSave && float.TryParse(scrollSpeed.text, out var speed))
         {
             var sr = new StreamReader(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlist-" + plID + ".txt");
             sr.ReadToEnd();
@@ -573,18 +578,19 @@ public class MainScript : MonoBehaviour
             using (var sw = new StreamWriter(homeMenu.mainDir + homeMenu.tracksLocation + songName + "/SD/SongDetails.txt", false))
             {
                 // Speed is stored as the displayed value, ten times ScrollSpeed; DoubleSpace is
-                // written as the quoted text of the bool.
-                sw.Write("[{\"Speed\":" + scrollSpeed.text + ",\"DoubleSpace\":\"" + doubleSpace.isOn + "\",\"trackVolume\":"+trackvolume.value+"}]");
+                // written as the quoted text of the bool. Numbers are written with a point whatever
+                // the system's locale.
+                sw.Write("[{\"Speed\":" + speed.ToString(CultureInfo.InvariantCulture) + ",\"DoubleSpace\":\"" + doubleSpace.isOn + "\",\"trackVolume\":"+trackvolume.value.ToString(CultureInfo.InvariantCulture)+"}]");
                 sw.Close();
             }
 
             // The saved text is read back as ScrollSpeed, so a value typed into the field takes
-            // effect here; the text must parse as a number.
-            ScrollSpeed = float.Parse(scrollSpeed.text) / 10;
+            // effect here.
+            ScrollSpeed = speed / 10;
         }
 
         canSave       = false;
-        StartCoroutine(SaveSpeed());
+        saveRoutine = StartCoroutine(SaveSpeed());
     }
 
     
@@ -653,18 +659,19 @@ public class MainScript : MonoBehaviour
             }
         }
 
-        if (toggleScroll.isOn && audio.isPlaying)
+        // An empty or unfinished speed text holds the lyrics still.
+        if (toggleScroll.isOn && audio.isPlaying && float.TryParse(scrollSpeed.text, out var speed))
         {
             // Content moves up by fixedDeltaTime times the displayed speed over ten each step;
             // with text 150 and a 0.02 s step that is 0.3 units a step, 15 a second. The second
             // screen copies the first view's position, so both stay level.
             sr.content.localPosition = new Vector2(sr.content.localPosition.x,
                                                           sr.content.localPosition.y + Time.fixedDeltaTime *
-                                                          (float.Parse(scrollSpeed.text) / 10));
+                                                          (speed / 10));
 
             srSecondScreen.content.localPosition = new Vector2(sr.content.localPosition.x,
                                                           sr.content.localPosition.y + Time.fixedDeltaTime *
-                                                          (float.Parse(scrollSpeed.text) / 10));
+                                                          (speed / 10));
         }
     }
 
@@ -827,6 +834,7 @@ public class MainScript : MonoBehaviour
     private bool beingDragged;
     public  Toggle volumeToggle;
     private bool allowSetTracklVolume;
+    private Coroutine saveRoutine;
     public void AudioDropped()
     {
         if (audio.clip)

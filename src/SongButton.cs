@@ -45,10 +45,6 @@ public class SongButton : MonoBehaviour
 
 
 		Button btn = GetComponent<Button>(); btn.onClick.AddListener(DoAction);
-
-
-		// The listener is added twice, so each click runs DoAction twice.
-		btn.onClick.AddListener(DoAction);
 	}
 
 	/// <summary>

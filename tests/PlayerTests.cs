@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -172,6 +173,34 @@ public class PlayerTests
         var screen = app.Run("click \"2: B\"", "wait 0.1", "click \"1: A\"", "wait 0.1");
         Assert.Contains("ScrollSpeed [input \"90\"]", screen);
         Assert.Contains("DoubleSpace [ ]", screen);
+        app.Clean();
+    }
+
+    [Fact]
+    public void DetailsStayReadableAfterAnEmptySpeedAndUnderACommaLocale()
+    {
+        var app = Rock();
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            app.Run("click \"1: A\"", "wait 0.1", "type PlayerPanel/ScrollSpeed \"\"", "wait 2.1", "slide PlayerPanel/TrackVolume 0.3",
+                "type PlayerPanel/ScrollSpeed 90", "wait 2");
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Equal("[{\"Speed\":90,\"DoubleSpace\":\"True\",\"trackVolume\":0.3}]", Details(app, "A"));
+        app.Clean();
+    }
+
+    [Fact]
+    public void ATrackFolderWithADotInItsNameIsCountedListedAndPlayed()
+    {
+        var app = new App(2).WithMain().Track("Song.v2", wav: 1, lyrics: "dot").List(1, "Rock", "0", "Song.v2").Start();
+        var screen = app.Run("click PlaylistsButton", "click Rock/View", "wait 0.1");
+        Assert.Contains("TrackCount \"\uF001 1\"", screen);
+        Assert.Matches("SetList\\n.*\\n *Label \"Song.v2\"", screen);
+        screen = app.Run("click CloseSetList", "click Rock/Play", "wait 0.1", "click \"1: Song.v2\"", "wait 0.1");
+        Assert.Contains("Words \"dot\"", screen);
         app.Clean();
     }
 
