@@ -40,8 +40,8 @@ public class AddToPlaylist : MonoBehaviour
             {
                 StreamReader rd = new StreamReader(saveLocation + "/DO NOT REMOVE - Playlists/playlists.txt");
                 string text = rd.ReadToEnd();
-                PlayLists[] _plItems = JsonHelper.getJsonArray<PlayLists>(text);
                 rd.Close();
+                PlayLists[] _plItems = JsonHelper.getJsonArray<PlayLists>(text);
                 int newPlId;
                 bool noPlaylists = false;
                 if(_plItems.Length != 0)

@@ -22,7 +22,8 @@ public class FullSongList : MonoBehaviour
         string[] plNames = sr.ReadToEnd().Split('\r');
         sr.Close();
         playlist = plNames;
-        
+        mainDir = homeMenu.mainDir;
+        tracksLocation = homeMenu.tracksLocation;
         songNames = System.IO.Directory.GetDirectories(mainDir + tracksLocation);
         StartCoroutine(LoadSongs());
 
@@ -41,7 +42,7 @@ public class FullSongList : MonoBehaviour
             {
                 string s2 = name.Replace("\r", "").Replace("\n", "");
 
-                if (string.Equals(Path.GetFileNameWithoutExtension(line), s2 ))
+                if (string.Equals(Path.GetFileName(line), s2 ))
                 {
                     Debug.Log("we hav eit ");
                     isPresent = true;
@@ -54,12 +55,13 @@ public class FullSongList : MonoBehaviour
                 GameObject go = Instantiate(Resources.Load("SongButton")) as GameObject;
                 SongButton bf = go.GetComponent<SongButton>();
                 bf.song = cnt;
-                go.GetComponentInChildren<TextMeshProUGUI>().text = Path.GetFileNameWithoutExtension(line);
+                go.GetComponentInChildren<TextMeshProUGUI>().text = Path.GetFileName(line);
                 go.transform.parent = this.transform;
             }
             cnt = cnt + 1;
         }
-        //add songs to top list if they are in the folder
+        //add songs to top list if they are in the folder, numbered from 0 as they are added
+        cnt = 0;
         for (int i =0; i < playlist.Length; i++)
         {
             if (playlist[i] != "\n")
@@ -68,7 +70,7 @@ public class FullSongList : MonoBehaviour
                 bool isPresent = false;
                 foreach (string line in songNames)
                 {
-                    if (string.Equals(Path.GetFileNameWithoutExtension(line), cleaned))
+                    if (string.Equals(Path.GetFileName(line), cleaned))
                     {
                         Debug.Log("still ok");
                         isPresent = true;
@@ -83,7 +85,7 @@ public class FullSongList : MonoBehaviour
                     bf.song = cnt;
                     go.GetComponentInChildren<TextMeshProUGUI>().text = cnt + ":" + cleaned;
                     go.transform.parent = FindObjectOfType<SetList>().transform;
-
+                    cnt = cnt + 1;
                   
                 }
                   
