@@ -196,7 +196,7 @@ public static class Scene
         var deletePanel = Add<DeletePanel>("DeletePanel", null, false).gameObject;
         Click("ConfirmDelete", deletePanel).gameObject.AddComponent<ConfirmButton>();
         Click("CloseDelete", deletePanel).gameObject.AddComponent<ClosePanel>();
-        var presentList = Add<PresentIist>("PresentList", null, false).gameObject;
+        var presentList = Add<PresentList>("PresentList", null, false).gameObject;
         Label("ListText", presentList);
 
         menu = Add<HomeMenu>("HomeMenu", null);

@@ -95,7 +95,7 @@ public class SongButton : MonoBehaviour
 			
 			
 		}
-		presentList = FindObjectOfType<PresentIist>(true).gameObject;
+		presentList = FindObjectOfType<PresentList>(true).gameObject;
 		presentList.gameObject.SetActive(true);
 		if (inList.Count > 0)
 		{

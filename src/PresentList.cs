@@ -3,6 +3,6 @@ using UnityEngine;
 /// <summary>
 /// Used only as a marker type so SongButton can find the pop-up that lists a track's playlists.
 /// </summary>
-public class PresentIist : MonoBehaviour
+public class PresentList : MonoBehaviour
 {
 }
