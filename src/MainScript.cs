@@ -45,7 +45,7 @@ public class MainScript : MonoBehaviour
 
     public   AudioClip       blankClip;
     private  CountIn         countIn;
-    private  float           countInTxt     = 3;
+    private  float           countInTime    = 3;
     public   TextMeshProUGUI trackCount;
     public   Button          panelcontrol;
     public   int             plID;
@@ -127,7 +127,7 @@ public class MainScript : MonoBehaviour
 
         // Passing true includes inactive objects, so the hidden count-in is still found.
         countIn                           = FindObjectOfType<CountIn>(true);
-        countIn.GetComponentInChildren<TextMeshProUGUI>().text = countInTxt.ToString();
+        countIn.GetComponentInChildren<TextMeshProUGUI>().text = countInTime.ToString();
         countIn.gameObject.SetActive(false);
         if (PlayerPrefs.HasKey("Volume"))
         {
@@ -181,9 +181,9 @@ public class MainScript : MonoBehaviour
         }
 
         songNames = Directory.GetDirectories(homeMenu.mainDir + homeMenu.tracksLocation);         //all track names in the path, including directories
-        var sr    = new StreamReader(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlist-" + plID + ".txt");
-        var all   = sr.ReadToEnd(); //all file text
-        sr.Close();                 //done reading(good practice to close!)
+        var playlistReader = new StreamReader(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlist-" + plID + ".txt");
+        var all = playlistReader.ReadToEnd(); //all file text
+        playlistReader.Close(); //done reading(good practice to close!)
         list = JsonHelper.getJsonArray<Songs>(all);
         var c = 0;
         foreach (var j in list)
@@ -277,13 +277,13 @@ public class MainScript : MonoBehaviour
 
         // Only the first file of each type is used; if a folder has both, the wav loads second and
         // replaces the mp3 clip.
-        var fi = Directory.GetFiles(homeMenu.mainDir + homeMenu.tracksLocation + song, "*.mp3");
+        var mp3 = Directory.GetFiles(homeMenu.mainDir + homeMenu.tracksLocation + song, "*.mp3");
         var wav = Directory.GetFiles(homeMenu.mainDir + homeMenu.tracksLocation + song, "*.wav");
         
 
         var txt = Directory.GetFiles(homeMenu.mainDir + homeMenu.tracksLocation + song, "*.txt");
 
-        if (fi.Length != 0)
+        if (mp3.Length != 0)
         {
             UnityWebRequest uwr;
             
@@ -292,10 +292,10 @@ public class MainScript : MonoBehaviour
             // clip is fully loaded before use.
             if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor)
             {
-                uwr = UnityWebRequestMultimedia.GetAudioClip("file:///" + fi[0], AudioType.MPEG);
+                uwr = UnityWebRequestMultimedia.GetAudioClip("file:///" + mp3[0], AudioType.MPEG);
             } else
             {
-                uwr = UnityWebRequestMultimedia.GetAudioClip("file://" + fi[0], AudioType.MPEG);
+                uwr = UnityWebRequestMultimedia.GetAudioClip("file://" + mp3[0], AudioType.MPEG);
                 ((DownloadHandlerAudioClip) uwr.downloadHandler).streamAudio =
                     false;
             }
@@ -356,18 +356,17 @@ public class MainScript : MonoBehaviour
         else
         {
             var reader  = new StreamReader(txt[0]); //import text from file
-            var lParams = reader.ReadToEnd();//txt file
+            var lyricsText = reader.ReadToEnd();//txt file
             reader.Close();
-            words.text = lParams;
-            wordsSecondScreen.text = lParams;
+            words.text = lyricsText;
+            wordsSecondScreen.text = lyricsText;
         }
-        var sr    = new StreamReader(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlist-" + plID + ".txt");
-        var all   = sr.ReadToEnd(); //all file text
-        sr.Close();                 //done reading(good practice to close!)
-        var contents = homeMenu.mainDir;
-        if (File.Exists(contents + homeMenu.tracksLocation + song + "/SD/SongDetails.txt"))
+        var playlistReader = new StreamReader(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlist-" + plID + ".txt");
+        var all = playlistReader.ReadToEnd(); //all file text
+        playlistReader.Close(); //done reading(good practice to close!)
+        if (File.Exists(homeMenu.mainDir + homeMenu.tracksLocation + song + "/SD/SongDetails.txt"))
         {
-            var songToEdit = new StreamReader(contents + homeMenu.tracksLocation + song + "/SD/SongDetails.txt");
+            var songToEdit = new StreamReader(homeMenu.mainDir + homeMenu.tracksLocation + song + "/SD/SongDetails.txt");
             var songToJson = songToEdit.ReadToEnd();
             songToEdit.Close();
             var songDetails = JsonHelper.getJsonArray<SongDetails>(songToJson);
@@ -393,9 +392,9 @@ public class MainScript : MonoBehaviour
         {
             
             // A new track gets a default file that matches the values set just below.
-            Directory.CreateDirectory(contents + homeMenu.tracksLocation + song + "/SD/");
+            Directory.CreateDirectory(homeMenu.mainDir + homeMenu.tracksLocation + song + "/SD/");
             //Create the initial SD file here
-            using (var sw = new StreamWriter(contents + homeMenu.tracksLocation + song + "/SD/SongDetails.txt", false))
+            using (var sw = new StreamWriter(homeMenu.mainDir + homeMenu.tracksLocation + song + "/SD/SongDetails.txt", false))
             {
                 Debug.Log("making file");
                 sw.Write("[{\"Speed\":150,\"DoubleSpace\":\"True\",\"trackVolume\":1}]");
@@ -425,7 +424,7 @@ public class MainScript : MonoBehaviour
         audio.Play();
         audio.Pause();
         if (autoplay == 1)
-        { countInTxt = 3;
+        { countInTime = 3;
             countIn.gameObject.SetActive(true);
             yield return new WaitForSeconds(3);
             countIn.gameObject.SetActive(false);
@@ -572,9 +571,9 @@ public class MainScript : MonoBehaviour
         yield return new WaitForSeconds(2);
         if (canSave && float.TryParse(scrollSpeed.text, out var speed))
         {
-            var sr = new StreamReader(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlist-" + plID + ".txt");
-            sr.ReadToEnd();
-            sr.Close();
+            var playlistReader = new StreamReader(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlist-" + plID + ".txt");
+            playlistReader.ReadToEnd();
+            playlistReader.Close();
             using (var sw = new StreamWriter(homeMenu.mainDir + homeMenu.tracksLocation + songName + "/SD/SongDetails.txt", false))
             {
                 // Speed is stored as the displayed value, ten times ScrollSpeed; DoubleSpace is
@@ -596,19 +595,19 @@ public class MainScript : MonoBehaviour
     
     public void FixedUpdate()
     {
-        if (allowSetTracklVolume)
+        if (allowSetTrackVolume)
         {
             // During the auto volume window, track volume follows 1 minus the peak; a peak of 0.3
             // gives 0.7.
             trackvolume.value = 1 - highestDB;
         }
 
-        if (countInTxt > 0)
+        if (countInTime > 0)
         {
             // In FixedUpdate, Time.deltaTime is the fixed step, so this counts down in real
             // seconds.
-            countInTxt -= (1*Time.deltaTime);
-            countIn.GetComponentInChildren<TextMeshProUGUI>(true).text = Mathf.CeilToInt(countInTxt).ToString();
+            countInTime -= Time.deltaTime;
+            countIn.GetComponentInChildren<TextMeshProUGUI>(true).text = Mathf.CeilToInt(countInTime).ToString();
         }
 
         if (audio.isPlaying)
@@ -833,7 +832,7 @@ public class MainScript : MonoBehaviour
     public  bool wasPlaying;
     private bool beingDragged;
     public  Toggle volumeToggle;
-    private bool allowSetTracklVolume;
+    private bool allowSetTrackVolume;
     private Coroutine saveRoutine;
     public void AudioDropped()
     {
@@ -900,9 +899,9 @@ public class MainScript : MonoBehaviour
     /// </summary>
     public IEnumerator AutoVolume()
     {
-        allowSetTracklVolume = true;
+        allowSetTrackVolume = true;
         yield return new WaitForSeconds(5);
         volumeToggle.isOn    = false;
-        allowSetTracklVolume = false;
+        allowSetTrackVolume = false;
     }
 }
