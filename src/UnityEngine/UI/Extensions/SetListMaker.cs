@@ -58,22 +58,22 @@ namespace UnityEngine.UI.Extensions
             StreamReader streamReader = new StreamReader(path);
             string jsonString = streamReader.ReadToEnd();
             streamReader.Close();
-            SetListMaker.Songs[] sorcedSongList = JsonHelper.getJsonArray<SetListMaker.Songs>(jsonString);         
+            Songs[] sourcedSongList = JsonHelper.getJsonArray<Songs>(jsonString);         
             // The saved order is the on-screen order of SongButtons under SetList; the file is
             // rebuilt from it, not from the old file order.
-            var songsInter = FindObjectOfType<SetList>().GetComponentsInChildren<SongButton>();
+            var setListButtons = FindObjectOfType<SetList>().GetComponentsInChildren<SongButton>();
             var writeThis = "";
-            foreach (var songInter in songsInter)
+            foreach (var songButton in setListButtons)
             {
-                if (sorcedSongList.Count() > 0)
+                if (sourcedSongList.Count() > 0)
                 {
                     string toAdd = "";
-                    foreach (SetListMaker.Songs s in sorcedSongList)
+                    foreach (Songs s in sourcedSongList)
                     {
-                        if (s.Song == songInter.GetComponentInChildren<TextMeshProUGUI>().text)
+                        if (s.Song == songButton.GetComponentInChildren<TextMeshProUGUI>().text)
                         {
                             // A Speed value in the old file is carried into the new one.
-                            toAdd = ",{\"Song\":\"" + songInter.GetComponentInChildren<TextMeshProUGUI>().text + "\"" + (s.Speed != 0 ? ",\"Speed\":" + s.Speed.ToString(CultureInfo.InvariantCulture) : "") + "}\r";
+                            toAdd = ",{\"Song\":\"" + songButton.GetComponentInChildren<TextMeshProUGUI>().text + "\"" + (s.Speed != 0 ? ",\"Speed\":" + s.Speed.ToString(CultureInfo.InvariantCulture) : "") + "}\r";
                         }
                     }
                     if (toAdd.Count() > 0)
@@ -82,12 +82,12 @@ namespace UnityEngine.UI.Extensions
                     }
                     else
                     {
-                        writeThis = writeThis + ",{\"Song\":\"" + songInter.GetComponentInChildren<TextMeshProUGUI>().text + "\"}\r";
+                        writeThis = writeThis + ",{\"Song\":\"" + songButton.GetComponentInChildren<TextMeshProUGUI>().text + "\"}\r";
                     }
                 }
                 else
                 {
-                    writeThis = writeThis + ",{\"Song\":\"" + songInter.GetComponentInChildren<TextMeshProUGUI>().text + "\"}\r";
+                    writeThis = writeThis + ",{\"Song\":\"" + songButton.GetComponentInChildren<TextMeshProUGUI>().text + "\"}\r";
                 }
             }           
             // Every entry starts with a comma; dropping the first one gives valid JSON, and an
@@ -113,16 +113,15 @@ namespace UnityEngine.UI.Extensions
             // Both lists are cleared first, or each call would add a second copy of every button.
             FindObjectOfType<SetList>().RidAll();
             RidAll();
-            songNames = null;
 			songNames = Directory.GetDirectories(homeMenu.mainDir + homeMenu.tracksLocation);
 			StreamReader streamReader = new StreamReader(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/" + "playlist-" + plID.ToString() + ".txt");
 			string jsonString = streamReader.ReadToEnd();
 			streamReader.Close();
-			SetListMaker.Songs[] songList = JsonHelper.getJsonArray<SetListMaker.Songs>(jsonString);
+			Songs[] songList = JsonHelper.getJsonArray<Songs>(jsonString);
 			yield return new WaitForEndOfFrame();
 			// Looping over the saved list first keeps the saved order; a saved name with no
 			// matching folder gets no button, and a name saved twice gets two.
-			foreach (SetListMaker.Songs song in songList)
+			foreach (Songs song in songList)
 			{
 				foreach (string songName in songNames)
                 {
@@ -146,15 +145,15 @@ namespace UnityEngine.UI.Extensions
 			{
                 // True when this folder is already in the set list, so it is left out of the
                 // remaining list.
-                bool fishy = false;
-                foreach (SetListMaker.Songs song in songList)
+                bool inSetList = false;
+                foreach (Songs song in songList)
                 {
                     if ( string.Equals(Path.GetFileName(songName),song.Song))
                     {
-                        fishy = true;
+                        inSetList = true;
                     }
                 }
-                if (!fishy)
+                if (!inSetList)
                 {
                     var checkName = Path.GetFileName(songName).ToLower();
                     // An empty search shows every remaining folder; otherwise the match is a
@@ -210,11 +209,11 @@ namespace UnityEngine.UI.Extensions
         {
             totalTime = 0;
             StreamReader streamReader = new StreamReader(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/" + "playlist-" + plID.ToString() + ".txt");
-                string jsonString2 = streamReader.ReadToEnd();
+                string setListJson = streamReader.ReadToEnd();
                 streamReader.Close();
-                SetListMaker.Songs[] songList2 = JsonHelper.getJsonArray<SetListMaker.Songs>(jsonString2);
+                Songs[] songList = JsonHelper.getJsonArray<Songs>(setListJson);
                 yield return new WaitForEndOfFrame();
-                foreach (SetListMaker.Songs song in songList2)
+                foreach (Songs song in songList)
                 {
                     // Paths are joined without a separator, so tracksLocation must end with one.
                     if (Directory.Exists(homeMenu.mainDir + homeMenu.tracksLocation + song.Song))
@@ -316,10 +315,10 @@ namespace UnityEngine.UI.Extensions
             var minutes = Mathf.Floor(totalTime / 60).ToString("00");
             var seconds = Mathf.Floor(totalTime % 60).ToString("00");
             var forTimer = string.Format("{0}:{1}", minutes, seconds);
-            var path2 = homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlists.txt";
-            StreamReader reader = new StreamReader(path2);
+            var playlistsPath = homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlists.txt";
+            StreamReader reader = new StreamReader(playlistsPath);
             string jsonString = reader.ReadToEnd();
-            var theFileInfo = new FileInfo(path2);
+            var theFileInfo = new FileInfo(playlistsPath);
             // The read-only flag is cleared so the rewrite below can open the file for writing.
             theFileInfo.IsReadOnly = false;
             reader.Close();
@@ -342,13 +341,13 @@ namespace UnityEngine.UI.Extensions
                 putString = putString.Substring(1);
             }
             putString = "[" + putString + "]";
-            using (StreamWriter outputFile = new StreamWriter(path2, false))
+            using (StreamWriter outputFile = new StreamWriter(playlistsPath, false))
             {
                 outputFile.Write(putString);
                 outputFile.Close();
             }
             putString = "";
-            totalTimeText.text = "Total Time: " + string.Format("{0}:{1}", minutes, seconds);
+            totalTimeText.text = "Total Time: " + forTimer;
             timerButton.SetActive(true);
             stopClicks.SetActive(false);
         }
