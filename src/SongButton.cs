@@ -44,7 +44,7 @@ public class SongButton : MonoBehaviour
 	{
 
 
-		Button btn = GetComponent<Button>(); btn.onClick.AddListener(DoAction);
+		GetComponent<Button>().onClick.AddListener(DoAction);
 	}
 
 	/// <summary>
@@ -54,17 +54,17 @@ public class SongButton : MonoBehaviour
     {
 		showList = "";
 		inList.Clear();
-		PlayLists[] child;
-		string fileName = FindObjectOfType<HomeMenu>().playListLocation;
-		string testing2 = fileName + "/DO NOT REMOVE - Playlists/playlists.txt";
-		string readString;
-		StreamReader readerSave = new StreamReader(testing2);
-		readString = readerSave.ReadToEnd();
-		FileInfo fi = new FileInfo(testing2);
+		PlayLists[] playlists;
+		string playlistFolder = FindObjectOfType<HomeMenu>().playListLocation;
+		string playlistsFile = playlistFolder + "/DO NOT REMOVE - Playlists/playlists.txt";
+		string playlistsJson;
+		StreamReader playlistsReader = new StreamReader(playlistsFile);
+		playlistsJson = playlistsReader.ReadToEnd();
+		FileInfo fi = new FileInfo(playlistsFile);
 		fi.IsReadOnly = false;
-		readerSave.Close();
-		child = JsonHelper.getJsonArray<PlayLists>(readString);
-		foreach (PlayLists pls in child)
+		playlistsReader.Close();
+		playlists = JsonHelper.getJsonArray<PlayLists>(playlistsJson);
+		foreach (PlayLists pls in playlists)
 		{
 			if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor)
 			{
@@ -75,12 +75,12 @@ public class SongButton : MonoBehaviour
 			{
 				folderpath = Application.persistentDataPath;
 			}
-			string getString = fileName + "/DO NOT REMOVE - Playlists/playlist-" + pls.plID + ".txt";
-				string readString2;
-				StreamReader reader2 = new StreamReader(getString);
-				readString2 = reader2.ReadToEnd();
-				reader2.Close();
-				list = JsonHelper.getJsonArray<Songs>(readString2);
+			string songsFile = playlistFolder + "/DO NOT REMOVE - Playlists/playlist-" + pls.plID + ".txt";
+				string songsJson;
+				StreamReader songsReader = new StreamReader(songsFile);
+				songsJson = songsReader.ReadToEnd();
+				songsReader.Close();
+				list = JsonHelper.getJsonArray<Songs>(songsJson);
 				foreach (Songs sn in list)
 				{
 					// Exact, case-sensitive name match; duplicates inside one playlist add that
