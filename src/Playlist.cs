@@ -102,15 +102,14 @@ public class Playlist : MonoBehaviour
 
                     if (listCount < 1)
                     {
-                        string[] songs = null;
-                        string fileNameP = homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlist-" + pls.plID + ".txt";
+                        string playlistFile = homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlist-" + pls.plID + ".txt";
                         // Track folder names found on disk; a saved song only counts if a folder
                         // with the same name still exists.
-                        songs = Directory.GetDirectories(homeMenu.mainDir + homeMenu.tracksLocation);
-                        StreamReader readerP = new StreamReader(fileNameP);
-                        string searchPLS = readerP.ReadToEnd();
-                        readerP.Close();
-                        Songs[] pl = JsonHelper.getJsonArray<Songs>(searchPLS);
+                        string[] songs = Directory.GetDirectories(homeMenu.mainDir + homeMenu.tracksLocation);
+                        StreamReader playlistReader = new StreamReader(playlistFile);
+                        string playlistJson = playlistReader.ReadToEnd();
+                        playlistReader.Close();
+                        Songs[] pl = JsonHelper.getJsonArray<Songs>(playlistJson);
                         int i = 0;
                         // Counts matches, so a song listed twice in a playlist counts twice, and a
                         // removed folder counts zero.
@@ -118,8 +117,8 @@ public class Playlist : MonoBehaviour
                         {
                             foreach (string s in songs)
                             {
-                                var sbob = Path.GetFileName(s);
-                                if (string.Equals(sbob, sn.Song))
+                                var folderName = Path.GetFileName(s);
+                                if (string.Equals(folderName, sn.Song))
                                 {
                                     i++;
                                 }

@@ -121,22 +121,20 @@ public class PlaylistItem : MonoBehaviour
                 StreamReader readerSave = new StreamReader(fileName);
                 plString = readerSave.ReadToEnd();
                 readerSave.Close();
-                PlayLists[] child = JsonHelper.getJsonArray<PlayLists>(plString);
-                for (int i = 0; i < child.Length; i++)
+                PlayLists[] playlists = JsonHelper.getJsonArray<PlayLists>(plString);
+                for (int i = 0; i < playlists.Length; i++)
                 {
-                    if (child[i].plID == plID)
+                    if (playlists[i].plID == plID)
                     {
-                        string inputString = inputField.text;
                         // Keeps only letters, digits and spaces, so quotes or backslashes cannot
                         // break the hand-built JSON below.
-                        string outputString = Regex.Replace(inputString, @"[^a-zA-Z0-9 ]", "");
-                        child[i].playlist = outputString;
+                        playlists[i].playlist = Regex.Replace(inputField.text, @"[^a-zA-Z0-9 ]", "");
                     }
 
 
                 }
                 putString = "";
-                foreach (PlayLists pls in child)
+                foreach (PlayLists pls in playlists)
                 {
 
                     // Rewrites the whole file; the leading comma is stripped below, giving "[]"
@@ -216,7 +214,6 @@ public class PlaylistItem : MonoBehaviour
     public void RemoveList()
     {
         int ConfId = FindObjectOfType<ConfirmButton>(true).plId;
-        string fileName = homeMenu.playListLocation;
 
         StreamReader readerRemove = new StreamReader(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlists.txt");
         UnityEngine.Debug.Log("I pressed the delete button");
@@ -224,9 +221,9 @@ public class PlaylistItem : MonoBehaviour
 
         plString = readerRemove.ReadToEnd();
         readerRemove.Close();
-        PlayLists[] child = JsonHelper.getJsonArray<PlayLists>(plString);
+        PlayLists[] playlists = JsonHelper.getJsonArray<PlayLists>(plString);
         putString = "";
-        foreach (PlayLists pls in child)
+        foreach (PlayLists pls in playlists)
         {
             if (pls.plID != ConfId)
             {
@@ -242,7 +239,7 @@ public class PlaylistItem : MonoBehaviour
         }
         putString = "[" + putString + "]";
 
-        using (var writer = new StreamWriter(fileName + "/DO NOT REMOVE - Playlists/playlists.txt", false))
+        using (var writer = new StreamWriter(homeMenu.playListLocation + "/DO NOT REMOVE - Playlists/playlists.txt", false))
         {
             writer.Write(putString);
             writer.Close();
