@@ -59,7 +59,7 @@ public class AddToPlaylist : MonoBehaviour
                 plname.text = Regex.Replace(plname.text, "[^a-zA-Z0-9 ]", "");
                 if (noPlaylists)
                 {
-                    text = text + "{\"playlist\":\"" + plname.text + "\",\"plID\":" +1+ ",\"time\":\"0\"}\r";
+                    text = text + "{\"playlist\":\"" + plname.text + "\",\"plID\":" + newPlId + ",\"time\":\"0\"}\r";
                 }
                 else
                 {
@@ -71,9 +71,9 @@ public class AddToPlaylist : MonoBehaviour
                     sw.Write(text);
                     sw.Close();
                 }
-                StreamWriter sw2 = new StreamWriter(saveLocation + "/DO NOT REMOVE - Playlists/playlist-" + newPlId + ".txt", false);
-                sw2.Write("[]");
-                sw2.Close();
+                StreamWriter listWriter = new StreamWriter(saveLocation + "/DO NOT REMOVE - Playlists/playlist-" + newPlId + ".txt", false);
+                listWriter.Write("[]");
+                listWriter.Close();
                 FindObjectOfType<Playlist>().GetPlayLists();
                 plname.text = null;
 
