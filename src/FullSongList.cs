@@ -40,9 +40,9 @@ public class FullSongList : MonoBehaviour
             bool isPresent = false;
             foreach(string name in playlist)
             {
-                string s2 = name.Replace("\r", "").Replace("\n", "");
+                string cleaned = name.Replace("\r", "").Replace("\n", "");
 
-                if (string.Equals(Path.GetFileName(line), s2 ))
+                if (string.Equals(Path.GetFileName(line), cleaned ))
                 {
                     Debug.Log("we hav eit ");
                     isPresent = true;

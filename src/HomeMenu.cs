@@ -82,7 +82,6 @@ public class HomeMenu : MonoBehaviour
                 tracksLocation = "/Tracks Go In Here/";
                 PlayerPrefs.SetString("MainFolder", "androidSetup");
                 StartCoroutine(SetMainFolderForAndroid());
-                tracksLocation = "/Tracks Go In Here/";
                 mainDir = Application.persistentDataPath;
             }
         }

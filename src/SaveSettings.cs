@@ -59,8 +59,8 @@ public class SaveSettings : MonoBehaviour
     {
         if (mainFolder.text != "")
         {
-            PlayerPrefs.SetString("MainFolder", mainFolder.text.ToString());
-            homeMenu.mainDir = mainFolder.text.ToString();
+            PlayerPrefs.SetString("MainFolder", mainFolder.text);
+            homeMenu.mainDir = mainFolder.text;
             if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.OSXPlayer) homeMenu.playListLocation = homeMenu.mainDir;
           
             StartCoroutine(SetPlaylist());
